@@ -1,0 +1,9 @@
+namespace UserTools
+{
+    using System.Windows.Controls;
+
+    /// 图片按钮
+    public class ImageButton : Button
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace ObnoDor
+{
+    using System.Windows;
+
+    public partial class App : Application
+    {
+    }
+}
