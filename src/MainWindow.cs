@@ -42,6 +42,7 @@ namespace ObnoDor
 
         private List<UserTask> taskList = new List<UserTask>();
         private List<UserTask> busyList = new List<UserTask>();
+        private object listLock = new object();  // taskList 与 busyList 跨线程访问的锁
 
         public MainWindow()
         {
@@ -165,45 +166,53 @@ namespace ObnoDor
                 case 201:
                 case 403:
                     {
-                        JObject json = (JObject)JsonConvert.DeserializeObject(response);
-                        int ret = int.Parse(json["ret"].ToString());
-                        // A ret of 0 means data holds the version, the URL and the force flag. Any
-                        // other value does nothing.
-                        if (ret == 0)
+                        // A body that is not the expected JSON skips the update check.
+                        try
                         {
-                            string appVesionInfo = json["data"]["app_version"].ToString();
-                            string url = json["data"]["download_url"].ToString();
-                            int force = int.Parse(json["data"]["force_upgrade"].ToString());  // 0 普通更新    1 强制更新
-                            // The version must have three dot-separated numeric parts, like the
-                            // APP_VERSION constant.
-                            string[] vers = appVesionInfo.Split('.');
-                            int srcMajor = int.Parse(vers[0]);
-                            int srcMinor = int.Parse(vers[1]);
-                            int srcPatch = int.Parse(vers[2]);
-                            string[] dstVers = APP_VERSION.Split('.');
-                            int dstMajor = int.Parse(dstVers[0]);
-                            int dstMinor = int.Parse(dstVers[1]);
-                            int dstPatch = int.Parse(dstVers[2]);
-                            // Compares major, then minor, then patch. For example, 1.0.3 against
-                            // 1.0.2 prompts at the patch step, while 1.0.2 or 0.9.9 never prompts.
-                            if (srcMajor > dstMajor)
+                            JObject json = (JObject)JsonConvert.DeserializeObject(response);
+                            int ret = int.Parse(json["ret"].ToString());
+                            // A ret of 0 means data holds the version, the URL and the force flag. Any
+                            // other value does nothing.
+                            if (ret == 0)
                             {
-                                UpgradeMessageBox(force, url);
-                            }
-                            else if (srcMajor == dstMajor)
-                            {
-                                if (srcMinor > dstMinor)
+                                string appVesionInfo = json["data"]["app_version"].ToString();
+                                string url = json["data"]["download_url"].ToString();
+                                int force = int.Parse(json["data"]["force_upgrade"].ToString());  // 0 普通更新    1 强制更新
+                                // The version must have three dot-separated numeric parts, like the
+                                // APP_VERSION constant.
+                                string[] vers = appVesionInfo.Split('.');
+                                int srcMajor = int.Parse(vers[0]);
+                                int srcMinor = int.Parse(vers[1]);
+                                int srcPatch = int.Parse(vers[2]);
+                                string[] dstVers = APP_VERSION.Split('.');
+                                int dstMajor = int.Parse(dstVers[0]);
+                                int dstMinor = int.Parse(dstVers[1]);
+                                int dstPatch = int.Parse(dstVers[2]);
+                                // Compares major, then minor, then patch. For example, 1.0.3 against
+                                // 1.0.2 prompts at the patch step, while 1.0.2 or 0.9.9 never prompts.
+                                if (srcMajor > dstMajor)
                                 {
                                     UpgradeMessageBox(force, url);
                                 }
-                                else if (srcMinor == dstMinor)
+                                else if (srcMajor == dstMajor)
                                 {
-                                    if (srcPatch > dstPatch)
+                                    if (srcMinor > dstMinor)
                                     {
                                         UpgradeMessageBox(force, url);
                                     }
+                                    else if (srcMinor == dstMinor)
+                                    {
+                                        if (srcPatch > dstPatch)
+                                        {
+                                            UpgradeMessageBox(force, url);
+                                        }
+                                    }
                                 }
                             }
+                        }
+                        catch (Exception ex)
+                        {
+                            Console.WriteLine(ex.Message);
                         }
                     }
                     break;
@@ -259,31 +268,35 @@ namespace ObnoDor
                     Thread.Sleep(1000);
                     continue;
                 }
-                // The oldest queued task is taken first, so files convert in the order they were
-                // queued by PDF_Convert_Click.
-                UserTask task = taskList.First<UserTask>();
-                // Removes the picked task by matching its ID. Since it came from First, the match
-                // is at index 0.
-                for (int i = 0; i < taskList.Count; i++)
+                lock (listLock)
                 {
-                    if (task.taskID == taskList[i].taskID)
+                    // The oldest queued task is taken first, so files convert in the order they were
+                    // queued by PDF_Convert_Click.
+                    UserTask task = taskList.First<UserTask>();
+                    // Removes the picked task by matching its ID. Since it came from First, the match
+                    // is at index 0.
+                    for (int i = 0; i < taskList.Count; i++)
                     {
-                        taskList.RemoveAt(i);
-                        Console.WriteLine("taskList size: " + taskList.Count);
-                        break;
+                        if (task.taskID == taskList[i].taskID)
+                        {
+                            taskList.RemoveAt(i);
+                            Console.WriteLine("taskList size: " + taskList.Count);
+                            break;
+                        }
                     }
-                }
 
-                // The task ID is used directly as an index into fileList. This works because seq
-                // starts at 0, goes up by one with every fileList.Add, and entries are only ever
-                // replaced in place, never removed. For example, the third file added gets seq 2
-                // and sits at fileList[2].
-                UserFileInfo info = fileList[task.taskID];
-                string dstDir = ConfigTools.GetInstance().GetValue("Config.outputDir");
-                PdfConvertFile convert = new PdfConvertFile(this, info, dstDir, docFormat);
-                // The task counts toward the limit of three until UpdateUIConvertFinshAction or
-                // UpdateUIConvertFailedAction removes it by the same taskID.
-                busyList.Add(task);
+                    // The task ID is used directly as an index into fileList. This works because seq
+                    // starts at 0, goes up by one with every fileList.Add, and entries are only ever
+                    // replaced in place, never removed. For example, the third file added gets seq 2
+                    // and sits at fileList[2].
+                    UserFileInfo info = fileList[task.taskID];
+                    string dstDir = ConfigTools.GetInstance().GetValue("Config.outputDir");
+                    PdfConvertFile convert = new PdfConvertFile(this, info, dstDir, docFormat);
+                    // The task counts toward the limit of three until UpdateUIConvertFinshAction or
+                    // UpdateUIConvertFailedAction removes it by the same taskID. They take listLock
+                    // too, so a conversion that ends at once is removed only after this Add.
+                    busyList.Add(task);
+                }
             }
         }
 
@@ -397,14 +410,18 @@ namespace ObnoDor
             if (find)
             {
                 ListViewItem item = this.listView.ItemContainerGenerator.ContainerFromItem(fileInfo) as ListViewItem;
-                // The three status images overlap in one cell, so exactly one is made visible at a
-                // time.
-                Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
-                path2.Visibility = System.Windows.Visibility.Hidden;
-                path3.Visibility = System.Windows.Visibility.Hidden;
-                path1.Visibility = System.Windows.Visibility.Visible;
+                // A row scrolled out of view has no container, so only its status images are skipped.
+                if (item != null)
+                {
+                    // The three status images overlap in one cell, so exactly one is made visible at a
+                    // time.
+                    Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    path2.Visibility = System.Windows.Visibility.Hidden;
+                    path3.Visibility = System.Windows.Visibility.Hidden;
+                    path1.Visibility = System.Windows.Visibility.Visible;
+                }
             }
         }
         public void UpdateUIConvertFinshAction(int taskID)
@@ -423,29 +440,38 @@ namespace ObnoDor
             if (find)
             {
                 ListViewItem item = this.listView.ItemContainerGenerator.ContainerFromItem(fileInfo) as ListViewItem;
-                Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
-                path1.Visibility = System.Windows.Visibility.Hidden;
-                path3.Visibility = System.Windows.Visibility.Hidden;
-                path2.Visibility = System.Windows.Visibility.Visible;
+                if (item != null)
+                {
+                    Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    path1.Visibility = System.Windows.Visibility.Hidden;
+                    path3.Visibility = System.Windows.Visibility.Hidden;
+                    path2.Visibility = System.Windows.Visibility.Visible;
+                }
 
 
                 // Removing the task from busyList frees a slot for the queue loop.
-                for (int i = 0; i < busyList.Count; i++)
+                lock (listLock)
                 {
-                    if (taskID == busyList[i].taskID)
+                    for (int i = 0; i < busyList.Count; i++)
                     {
-                        busyList.RemoveAt(i);
-                        break;
+                        if (taskID == busyList[i].taskID)
+                        {
+                            busyList.RemoveAt(i);
+                            break;
+                        }
                     }
                 }
                 Console.WriteLine("busyList size: " + busyList.Count);
             }
             // Convert is enabled again only when nothing is queued or running.
-            if (this.taskList.Count == 0 && this.busyList.Count == 0)
+            lock (listLock)
             {
-                this.ConvertBtn.IsEnabled = true;
+                if (this.taskList.Count == 0 && this.busyList.Count == 0)
+                {
+                    this.ConvertBtn.IsEnabled = true;
+                }
             }
         }
         public void UpdateUIConvertFailedAction(int taskID)
@@ -464,27 +490,36 @@ namespace ObnoDor
             if (find)
             {
                 ListViewItem item = this.listView.ItemContainerGenerator.ContainerFromItem(fileInfo) as ListViewItem;
-                Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
-                path1.Visibility = System.Windows.Visibility.Hidden;
-                path2.Visibility = System.Windows.Visibility.Hidden;
-                path3.Visibility = System.Windows.Visibility.Visible;
-
-
-                for (int i = 0; i < busyList.Count; i++)
+                if (item != null)
                 {
-                    if (taskID == busyList[i].taskID)
+                    Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    path1.Visibility = System.Windows.Visibility.Hidden;
+                    path2.Visibility = System.Windows.Visibility.Hidden;
+                    path3.Visibility = System.Windows.Visibility.Visible;
+                }
+
+
+                lock (listLock)
+                {
+                    for (int i = 0; i < busyList.Count; i++)
                     {
-                        busyList.RemoveAt(i);
-                        break;
+                        if (taskID == busyList[i].taskID)
+                        {
+                            busyList.RemoveAt(i);
+                            break;
+                        }
                     }
                 }
                 Console.WriteLine("busyList size: " + busyList.Count);
             }
-            if (this.taskList.Count == 0 && this.busyList.Count == 0)
+            lock (listLock)
             {
-                this.ConvertBtn.IsEnabled = true;
+                if (this.taskList.Count == 0 && this.busyList.Count == 0)
+                {
+                    this.ConvertBtn.IsEnabled = true;
+                }
             }
         }
 
@@ -545,6 +580,7 @@ namespace ObnoDor
                     // every page.
                     Document current = new Document(tmppath);
                     int pageCount = current.Pages.Count();
+                    current.Dispose();
                     string fileSize = FileTools.FileSizeFormat(FileTools.GetFileSize(tmppath));
                     int nPageStart = 1;
                     int nPageEnd = pageCount;
@@ -608,39 +644,45 @@ namespace ObnoDor
         private void Remove_PDF_File_Click(object sender, RoutedEventArgs e)
         {
             // Removing or clearing rows is refused while any task is queued or running.
-            if (this.taskList.Count == 0 && this.busyList.Count == 0)
+            lock (listLock)
             {
-                UserFileInfo info = (sender as System.Windows.Controls.Button).DataContext as UserFileInfo;
-                listView.Items.Remove(info);
-                if (listView.Items.IsEmpty)
+                if (this.taskList.Count == 0 && this.busyList.Count == 0)
                 {
-                    DataListView.Visibility = System.Windows.Visibility.Collapsed;
-                    DropArea.Visibility = System.Windows.Visibility.Visible;
+                    UserFileInfo info = (sender as System.Windows.Controls.Button).DataContext as UserFileInfo;
+                    listView.Items.Remove(info);
+                    if (listView.Items.IsEmpty)
+                    {
+                        DataListView.Visibility = System.Windows.Visibility.Collapsed;
+                        DropArea.Visibility = System.Windows.Visibility.Visible;
+                    }
+                }else
+                {
+                    Window parent = System.Windows.Window.GetWindow(this);
+                    UserMessageBox message = new UserMessageBox("当前有任务正在处理!");
+                    message.Owner = parent;
+                    message.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    message.ShowDialog();
                 }
-            }else
-            {
-                Window parent = System.Windows.Window.GetWindow(this);
-                UserMessageBox message = new UserMessageBox("当前有任务正在处理!");
-                message.Owner = parent;
-                message.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                message.ShowDialog();
             }
         }
 
         private void Clear_PDF_File_Click(object sender, RoutedEventArgs e)
         {
-            if (this.taskList.Count == 0 && this.busyList.Count == 0)
+            lock (listLock)
             {
-                listView.Items.Clear();
-                DataListView.Visibility = System.Windows.Visibility.Collapsed;
-                DropArea.Visibility = System.Windows.Visibility.Visible;
-            }else
-            {
-                Window parent = System.Windows.Window.GetWindow(this);
-                UserMessageBox message = new UserMessageBox("当前有任务正在处理!");
-                message.Owner = parent;
-                message.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                message.ShowDialog();
+                if (this.taskList.Count == 0 && this.busyList.Count == 0)
+                {
+                    listView.Items.Clear();
+                    DataListView.Visibility = System.Windows.Visibility.Collapsed;
+                    DropArea.Visibility = System.Windows.Visibility.Visible;
+                }else
+                {
+                    Window parent = System.Windows.Window.GetWindow(this);
+                    UserMessageBox message = new UserMessageBox("当前有任务正在处理!");
+                    message.Owner = parent;
+                    message.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    message.ShowDialog();
+                }
             }
         }
 
@@ -661,25 +703,28 @@ namespace ObnoDor
                     // Convert stays disabled until the last finish or failure callback finds both
                     // lists empty.
                     this.ConvertBtn.IsEnabled = false;
-                    for (int i = 0; i < listView.Items.Count; i++)
+                    lock (listLock)
                     {
-                        UserFileInfo file = (UserFileInfo)listView.Items[i];
-                        bool find = false;
-                        UserTask task = new UserTask();
-                        task.taskID = file.seq;
-                        // Skips files already queued, so pressing Convert twice adds each seq only
-                        // once.
-                        for (int j = 0; j < this.taskList.Count; j++)
+                        for (int i = 0; i < listView.Items.Count; i++)
                         {
-                            if (this.taskList[j].taskID == task.taskID)
+                            UserFileInfo file = (UserFileInfo)listView.Items[i];
+                            bool find = false;
+                            UserTask task = new UserTask();
+                            task.taskID = file.seq;
+                            // Skips files already queued, so pressing Convert twice adds each seq only
+                            // once.
+                            for (int j = 0; j < this.taskList.Count; j++)
                             {
-                                find = true;
-                                break;
+                                if (this.taskList[j].taskID == task.taskID)
+                                {
+                                    find = true;
+                                    break;
+                                }
                             }
-                        }
-                        if (!find)
-                        {
-                            this.taskList.Add(task);
+                            if (!find)
+                            {
+                                this.taskList.Add(task);
+                            }
                         }
                     }
                 }
@@ -713,6 +758,7 @@ namespace ObnoDor
 
                 Document current = new Document(tmppath);
                 int pageCount = current.Pages.Count();
+                current.Dispose();
                 string fileSize = FileTools.FileSizeFormat(FileTools.GetFileSize(tmppath));
                 int nPageStart = 1;
                 int nPageEnd = pageCount;

@@ -31,27 +31,29 @@ namespace ObnoDor.Class
             window.CallBackUIConvertStart(info.seq);
             try
             {
-                Document src = new Document(Path.Combine(info.filePath, info.fileName));
-                string name = Path.GetFileNameWithoutExtension(info.fileName);
-                if (docFormat == "img")
+                using (Document src = new Document(Path.Combine(info.filePath, info.fileName)))
                 {
-                    PngDevice device = new PngDevice(new Resolution(150));
-                    for (int i = info.nPageStart; i <= info.nPageEnd; i++)
+                    string name = Path.GetFileNameWithoutExtension(info.fileName);
+                    if (docFormat == "img")
                     {
-                        using (FileStream stream = new FileStream(Path.Combine(dstDir, name + "_" + i + ".png"), FileMode.Create))
+                        PngDevice device = new PngDevice(new Resolution(150));
+                        for (int i = info.nPageStart; i <= info.nPageEnd; i++)
                         {
-                            device.Process(src.Pages[i], stream);
+                            using (FileStream stream = new FileStream(Path.Combine(dstDir, name + "_" + i + ".png"), FileMode.Create))
+                            {
+                                device.Process(src.Pages[i], stream);
+                            }
                         }
                     }
-                }
-                else
-                {
-                    Document dst = new Document();
-                    for (int i = info.nPageStart; i <= info.nPageEnd; i++)
+                    else
                     {
-                        dst.Pages.Add(src.Pages[i]);
+                        Document dst = new Document();
+                        for (int i = info.nPageStart; i <= info.nPageEnd; i++)
+                        {
+                            dst.Pages.Add(src.Pages[i]);
+                        }
+                        dst.Save(Path.Combine(dstDir, name + ".pptx"), SaveFormat.Pptx);
                     }
-                    dst.Save(Path.Combine(dstDir, name + ".pptx"), SaveFormat.Pptx);
                 }
             }
             catch (Exception ex)

@@ -3,6 +3,7 @@
 // PowerPoint files, so Save writes the pages the document holds as PDF under the name it is given.
 namespace Aspose.Pdf
 {
+    using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.IO;
@@ -14,7 +15,7 @@ namespace Aspose.Pdf
         Pptx
     }
 
-    public class Document
+    public class Document : IDisposable
     {
         internal byte[] data;
         internal PdfDocument pdf;
@@ -43,6 +44,11 @@ namespace Aspose.Pdf
                 builder.AddPage(page.owner.pdf, page.number);
             }
             File.WriteAllBytes(outputFileName, builder.Build());
+        }
+
+        public void Dispose()
+        {
+            pdf?.Dispose();
         }
     }
 
