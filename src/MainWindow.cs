@@ -415,9 +415,9 @@ namespace ObnoDor
                 {
                     // The three status images overlap in one cell, so exactly one is made visible at a
                     // time.
-                    Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                    Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                    Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    Image path1 = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image path2 = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image path3 = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
                     path2.Visibility = System.Windows.Visibility.Hidden;
                     path3.Visibility = System.Windows.Visibility.Hidden;
                     path1.Visibility = System.Windows.Visibility.Visible;
@@ -442,9 +442,9 @@ namespace ObnoDor
                 ListViewItem item = this.listView.ItemContainerGenerator.ContainerFromItem(fileInfo) as ListViewItem;
                 if (item != null)
                 {
-                    Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                    Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                    Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    Image path1 = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image path2 = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image path3 = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
                     path1.Visibility = System.Windows.Visibility.Hidden;
                     path3.Visibility = System.Windows.Visibility.Hidden;
                     path2.Visibility = System.Windows.Visibility.Visible;
@@ -492,9 +492,9 @@ namespace ObnoDor
                 ListViewItem item = this.listView.ItemContainerGenerator.ContainerFromItem(fileInfo) as ListViewItem;
                 if (item != null)
                 {
-                    Image path1 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                    Image path2 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                    Image path3 = (Image)MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    Image path1 = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image path2 = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image path3 = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
                     path1.Visibility = System.Windows.Visibility.Hidden;
                     path2.Visibility = System.Windows.Visibility.Hidden;
                     path3.Visibility = System.Windows.Visibility.Visible;
