@@ -415,12 +415,12 @@ namespace ObnoDor
                 {
                     // The three status images overlap in one cell, so exactly one is made visible at a
                     // time.
-                    Image path1 = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                    Image path2 = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                    Image path3 = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
-                    path2.Visibility = System.Windows.Visibility.Hidden;
-                    path3.Visibility = System.Windows.Visibility.Hidden;
-                    path1.Visibility = System.Windows.Visibility.Visible;
+                    Image convertingImage = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image successImage = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image failedImage = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    successImage.Visibility = System.Windows.Visibility.Hidden;
+                    failedImage.Visibility = System.Windows.Visibility.Hidden;
+                    convertingImage.Visibility = System.Windows.Visibility.Visible;
                 }
             }
         }
@@ -442,12 +442,12 @@ namespace ObnoDor
                 ListViewItem item = this.listView.ItemContainerGenerator.ContainerFromItem(fileInfo) as ListViewItem;
                 if (item != null)
                 {
-                    Image path1 = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                    Image path2 = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                    Image path3 = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
-                    path1.Visibility = System.Windows.Visibility.Hidden;
-                    path3.Visibility = System.Windows.Visibility.Hidden;
-                    path2.Visibility = System.Windows.Visibility.Visible;
+                    Image convertingImage = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image successImage = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image failedImage = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    convertingImage.Visibility = System.Windows.Visibility.Hidden;
+                    failedImage.Visibility = System.Windows.Visibility.Hidden;
+                    successImage.Visibility = System.Windows.Visibility.Visible;
                 }
 
 
@@ -492,12 +492,12 @@ namespace ObnoDor
                 ListViewItem item = this.listView.ItemContainerGenerator.ContainerFromItem(fileInfo) as ListViewItem;
                 if (item != null)
                 {
-                    Image path1 = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
-                    Image path2 = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
-                    Image path3 = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
-                    path1.Visibility = System.Windows.Visibility.Hidden;
-                    path2.Visibility = System.Windows.Visibility.Hidden;
-                    path3.Visibility = System.Windows.Visibility.Visible;
+                    Image convertingImage = MainWindow.FindChildByName<Image>(item, "ConvertStatus");
+                    Image successImage = MainWindow.FindChildByName<Image>(item, "ConvertStatusSuccess");
+                    Image failedImage = MainWindow.FindChildByName<Image>(item, "ConvertStatusFailed");
+                    convertingImage.Visibility = System.Windows.Visibility.Hidden;
+                    successImage.Visibility = System.Windows.Visibility.Hidden;
+                    failedImage.Visibility = System.Windows.Visibility.Visible;
                 }
 
 
