@@ -272,7 +272,7 @@ namespace ObnoDor
                 {
                     // The oldest queued task is taken first, so files convert in the order they were
                     // queued by PDF_Convert_Click.
-                    UserTask task = taskList.First<UserTask>();
+                    UserTask task = taskList.First();
                     // Removes the picked task by matching its ID. Since it came from First, the match
                     // is at index 0.
                     for (int i = 0; i < taskList.Count; i++)
@@ -291,7 +291,7 @@ namespace ObnoDor
                     // and sits at fileList[2].
                     UserFileInfo info = fileList[task.taskID];
                     string dstDir = ConfigTools.GetInstance().GetValue("Config.outputDir");
-                    PdfConvertFile convert = new PdfConvertFile(this, info, dstDir, docFormat);
+                    new PdfConvertFile(this, info, dstDir, docFormat);
                     // The task counts toward the limit of three until UpdateUIConvertFinshAction or
                     // UpdateUIConvertFailedAction removes it by the same taskID. They take listLock
                     // too, so a conversion that ends at once is removed only after this Add.
