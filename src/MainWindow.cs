@@ -354,7 +354,6 @@ namespace ObnoDor
         private ChildType FindVisualChild<ChildType>(DependencyObject obj)
         where ChildType : DependencyObject
         {
-            // Search immediate children first (breadth-first)
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
             {
                 DependencyObject child = VisualTreeHelper.GetChild(obj, i);
